@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+
+namespace SerialPortTest
+{
+    static class Program
+    {
+        /// <summary>
+        /// 应用程序的主入口点。
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // Visual styles and the text rendering default must be set before the first form is
+            // created, so these two calls come before Application.Run.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm());
+        }
+    }
+}
