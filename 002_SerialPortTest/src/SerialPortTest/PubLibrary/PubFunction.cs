@@ -97,13 +97,12 @@ namespace SerialPortTest.PubLibrary
         }
 
 		/// <summary>
-		/// The log file name comes from the short date format of the current culture; a culture
-		/// whose format contains slashes produces a path that cannot be opened.
+		/// The log file is named by the date as yyyy-MM-dd, which holds no path separator.
 		/// </summary>
 		public static void WirteLog(string logMsg)
 		{
 			StreamWriter sw = null;
-			 string path= Application.StartupPath + "\\Log\\" + System.DateTime.Now.ToShortDateString() + ".txt";
+			 string path= Application.StartupPath + "\\Log\\" + System.DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
 			// This unnamed mutex is created on every call, so it does not serialize writers across
 			// calls or processes.
 			Mutex mutx =new Mutex();      //文件操作的互斥类
@@ -141,9 +140,8 @@ namespace SerialPortTest.PubLibrary
 			int intIndex=0;
 			for(int i=0;i<array.Count;i++)
 			{
-				// The duplicate check is a substring search, so "1" is skipped if "12" was added
-				// earlier.
-				intIndex=textInfo.IndexOf(array[i].ToString());
+				// Only a whole entry already in the list is skipped: "1" is kept after "12".
+				intIndex=(","+textInfo).IndexOf(","+array[i].ToString()+",");
 				if(intIndex==-1)
 				{
 					textInfo=textInfo+array[i].ToString()+",";
