@@ -789,21 +789,19 @@ namespace ComPortClass
         public static string UnicodeToAscii(string strAscii)
         {
             //Our string with unicode char              
-            string unicodeString = "This string contains the unicode character Pi(\u03a0)";
+            string unicodeString = strAscii;
 
             Encoding ascii = Encoding.ASCII;
             Encoding unicode = Encoding.Unicode;
 
             // Convert the string into a byte[]. 
-            //This contains the unicode character Pi(Π)
             byte[] unicodeBytes = unicode.GetBytes(unicodeString);
 
             // Perform the conversion from one encoding to the other. 
-            //This contains the unicode character Pi(Π) as ?
+            //Characters outside ASCII become ?
             byte[] asciiBytes = Encoding.Convert(unicode, ascii, unicodeBytes);
 
             // Convert the new byte[] into a char[] and then into a string. 
-            //This contains the unicode character Pi(Π) as ?
             char[] asciiChars = new char[ascii.GetCharCount(asciiBytes, 0,
                                 asciiBytes.Length)];
             ascii.GetChars(asciiBytes, 0, asciiBytes.Length, asciiChars, 0);
