@@ -48,9 +48,11 @@ namespace SerialPortTest.Tests
             ComPort com = Open();
             try
             {
-                com.SendToCom("8613800138000", "你好，短信测试");
+                string reply = com.SendToCom("8613800138000", "你好，短信测试");
                 Thread.Sleep(1000);
-                Assert.Contains("+CMGS:", com.ReadCom());
+                // SendToCom reads what is buffered right after its last write, so a quick +CMGS
+                // reply comes with it; otherwise it waits for ReadCom.
+                Assert.Contains("+CMGS:", reply + com.ReadCom());
                 Assert.Contains("13800138000 你好，短信测试", File.ReadAllLines(modem.Outbox, Encoding.UTF8));
                 Task<string> idle = Task.Run(() => com.ReadCom());
                 Assert.Same(idle, await Task.WhenAny(idle, Task.Delay(2000)));
