@@ -95,6 +95,7 @@ class Modem:
         with open(self.outbox, "a", encoding="utf-8") as f:
             f.write("%s %s\n" % (number, text))
         self.reference += 1
+        time.sleep(0.3)  # a real modem answers the submit only once the network has taken it
         self.reply(b"+CMGS: %d" % self.reference, b"OK")
 
     def read_inbox(self):

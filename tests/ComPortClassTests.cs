@@ -43,17 +43,30 @@ namespace SerialPortTest.Tests
         }
 
         [Fact]
-        public async Task SendToComSendsChineseTextAndReadComReadsTheReply()
+        public void SendToComSendsChineseTextAndReturnsTheSubmitReply()
         {
             ComPort com = Open();
             try
             {
-                string reply = com.SendToCom("8613800138000", "你好，短信测试");
-                Thread.Sleep(1000);
-                // SendToCom reads what is buffered right after its last write, so a quick +CMGS
-                // reply comes with it; otherwise it waits for ReadCom.
-                Assert.Contains("+CMGS:", reply + com.ReadCom());
+                // The stand-in answers the submit after a delay, as a modem does.
+                Assert.Contains("+CMGS:", com.SendToCom("8613800138000", "你好，短信测试"));
                 Assert.Contains("13800138000 你好，短信测试", File.ReadAllLines(modem.Outbox, Encoding.UTF8));
+            }
+            finally
+            {
+                com.CloseCom();
+            }
+        }
+
+        [Fact]
+        public async Task ReadComReadsTheBufferAndReturnsAtOnceWhenIdle()
+        {
+            ComPort com = Open();
+            try
+            {
+                com.sp.Write("AT" + (char)13);
+                Thread.Sleep(500);
+                Assert.Contains("OK", com.ReadCom());
                 Task<string> idle = Task.Run(() => com.ReadCom());
                 Assert.Same(idle, await Task.WhenAny(idle, Task.Delay(2000)));
                 Assert.Equal("", await idle);

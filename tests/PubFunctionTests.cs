@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using SerialPortTest.PubLibrary;
 using Xunit;
 
@@ -14,6 +16,12 @@ namespace SerialPortTest.Tests
         {
             Assert.True(PubFunction.getDBConnection("orcl", "sa", "pw"));
             Assert.Equal("User Id=sa;Password=pw;Data Source=orcl;Max Pool Size=200;Min Pool Size=20", PubFunction.SqlConnectString);
+
+            // A read opens the key for reading only, so it needs no write access and creates nothing.
+            string title = (string)typeof(PubFunction).GetField("RegKeyTitle", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Registry.LocalMachine.DeleteSubKeyTree(title, false);
+            Assert.Equal("none", PubFunction.ReadRegistryString("User", "none"));
+            Assert.Null(Registry.LocalMachine.OpenSubKey(title));
 
             Assert.True(PubFunction.WriteRegistryString("User", "scott"));
             Assert.True(PubFunction.WriteRegistryString("Password", "tiger"));

@@ -72,8 +72,9 @@ namespace ComPortClass
             try
             {
                 SendCDMASms(msgTxt,mobile);
-                // Reads only what is buffered right after the last pause. A reply that comes later
-                // stays in the buffer for the next read.
+                // The modem answers the submit only once the network has taken it, so the pause is
+                // longer here (1000 ms) before BytesToRead is taken.
+                System.Threading.Thread.Sleep(1000);
                 Byte[] ReceivedData = new Byte[sp.BytesToRead];
                 sp.Read(ReceivedData, 0, ReceivedData.Length);
                 string result;
@@ -305,7 +306,7 @@ namespace ComPortClass
                                 if (tmpArr[i].ToString().Substring(0, 4) == "CMTI")
                                 {
                                     int k = tmpArr[i].ToString().IndexOf(",");
-                                    string msgIdx = tmpArr[i].ToString().Substring(k + 1);
+                                    string msgIdx = tmpArr[i].ToString().Substring(k + 1).Split(new char[] { '\r', '\n' })[0];
                                     retstr += ReadMsg2(msgIdx);
                                     ATCommand("AT+CMGD=" + msgIdx);
                                     Thread.Sleep(200);

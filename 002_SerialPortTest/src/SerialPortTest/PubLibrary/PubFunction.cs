@@ -69,14 +69,21 @@ namespace SerialPortTest.PubLibrary
         }
 
         /// <summary>
-        /// CreateSubKey under HKEY_LOCAL_MACHINE needs write access, and a call without that access
-        /// throws instead of returning DefaultValue.
+        /// Opens the key for reading only, so a user without write access can read; a missing key
+        /// gives DefaultValue.
         /// </summary>
         public static string ReadRegistryString(string Key, string DefaultValue)
         {
             RegistryKey rkLocalMachine;
-            rkLocalMachine = Registry.LocalMachine.CreateSubKey(RegKeyTitle);
-            return rkLocalMachine.GetValue(Key, DefaultValue).ToString();
+            rkLocalMachine = Registry.LocalMachine.OpenSubKey(RegKeyTitle);
+            if (rkLocalMachine == null)
+            {
+                return DefaultValue;
+            }
+            using (rkLocalMachine)
+            {
+                return rkLocalMachine.GetValue(Key, DefaultValue).ToString();
+            }
         }
 
         public static bool WriteRegistryString(string Key, string Value)
@@ -86,7 +93,10 @@ namespace SerialPortTest.PubLibrary
             {
                 RegistryKey rkLocalMachine;
                 rkLocalMachine = Registry.LocalMachine.CreateSubKey(RegKeyTitle);
-                rkLocalMachine.SetValue(Key, Value);
+                using (rkLocalMachine)
+                {
+                    rkLocalMachine.SetValue(Key, Value);
+                }
                 CreateFlag = true;
             }
             catch
@@ -97,15 +107,17 @@ namespace SerialPortTest.PubLibrary
         }
 
 		/// <summary>
+		/// One mutex for every call, so the writers in this process take turns.
+		/// </summary>
+		private static Mutex mutx =new Mutex();      //文件操作的互斥类
+
+		/// <summary>
 		/// The log file is named by the date as yyyy-MM-dd, which holds no path separator.
 		/// </summary>
 		public static void WirteLog(string logMsg)
 		{
 			StreamWriter sw = null;
 			 string path= Application.StartupPath + "\\Log\\" + System.DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
-			// This unnamed mutex is created on every call, so it does not serialize writers across
-			// calls or processes.
-			Mutex mutx =new Mutex();      //文件操作的互斥类
 			try
 			{
 				mutx.WaitOne();    // 请求获得线程的同步锁定
