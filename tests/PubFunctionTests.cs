@@ -31,12 +31,12 @@ namespace SerialPortTest.Tests
         }
 
         [Fact]
-        public void WirteLogWritesTodaysFileInLog()
+        public void WriteLogWritesTodaysFileInLog()
         {
             string dir = Path.Combine(Application.StartupPath, "Log");
             Directory.CreateDirectory(dir);
             string file = Path.Combine(dir, DateTime.Now.ToString("yyyy-MM-dd") + ".txt");
-            PubFunction.WirteLog("串口测试日志");
+            PubFunction.WriteLog("串口测试日志");
             Assert.Contains("串口测试日志", File.ReadAllText(file));
         }
 

@@ -24,10 +24,10 @@ namespace ComPortClass
         public SerialPort sp = new SerialPort();
         public ComPortClass()
         { }
-        public ComPortClass(string PortName, int PortNum, 
+        public ComPortClass(string PortName, int BaudRate, 
             int DataBit, int StopBit, int ParityBit)
         {
-            sp.BaudRate = PortNum;
+            sp.BaudRate = BaudRate;
             sp.DataBits = DataBit;
             sp.StopBits = (StopBits)Enum.Parse(typeof(StopBits), StopBit.ToString());
             sp.Parity = (Parity)Enum.Parse(typeof(Parity), ParityBit.ToString());
@@ -151,15 +151,15 @@ namespace ComPortClass
         }
 
         //构造PDU流
-        private string PduStr(string moible, string content)
+        private string PduStr(string mobile, string content)
         {
             //从当前串口对象sp得到的短信内容
             string number = "";
             string newContent = "";
-            number = smsDecodedNumber(moible); //调用短信转码后的号码
+            number = smsDecodedNumber(mobile); //调用短信转码后的号码
             newContent = smsPDUEncoded(content); //调用短信转码后的指定内容
             //经过号码和信息内容的编码后，将它们同原先指定的短信串的固定部分连接成一个整体，可供提交。
-            if (moible == "10086")
+            if (mobile == "10086")
             { return "0011000581018" + "0F6" + "000800" + newContent; }
             else
             { return "0011000D91" + number + "000801" + newContent; }
@@ -530,15 +530,15 @@ namespace ComPortClass
             {
                 pduBinaryStr += this.GetBinary(pduCharArray[i]);
             }
-            char[] pduBinaryCharArrry = pduBinaryStr.ToCharArray();
+            char[] pduBinaryCharArray = pduBinaryStr.ToCharArray();
 
-            for (int j = 0; j < pduBinaryCharArrry.Length; j += 56)
+            for (int j = 0; j < pduBinaryCharArray.Length; j += 56)
             {
                 char[] OldCharArray = new char[56];
                 int i;
                 for (i = 0; i < 56; i++)
                 {
-                    OldCharArray[i] = pduBinaryCharArrry[i + j];
+                    OldCharArray[i] = pduBinaryCharArray[i + j];
                 }
 
                 char[] NewCharArray = new char[56];
@@ -595,11 +595,11 @@ namespace ComPortClass
                 num = Convert.ToInt16(Hex - 0x41) + 10;  //字符A至F 转换为整数
             }
 
-            int int_a = 0x08;
+            int mask = 0x08;
             StringBuilder strBinary = new StringBuilder();  //创建一个2进制的空字符串
             for (int i = 0; i < 4; i++)
             {
-                strBinary.Append((num & int_a) == 0 ? "0" : "1");
+                strBinary.Append((num & mask) == 0 ? "0" : "1");
                 num <<= 1;
             }
             return strBinary.ToString();
@@ -828,12 +828,12 @@ public static string ConvertUnicodeStringToChinese (string unicodeString)
     {
         // Replace swaps every copy of this escape at once, so a repeated escape that matches again
         // later is already gone and changes nothing.
-        resultString = resultString.Replace(match.Value, ConverUnicodeStringToChar(match.Value).ToString());  
+        resultString = resultString.Replace(match.Value, ConvertUnicodeStringToChar(match.Value).ToString());  
             }
     return  resultString;  
         }
 
-private static char ConverUnicodeStringToChar (string str)   
+private static char ConvertUnicodeStringToChar (string str)   
         {
     char  result = '\0';  
         result =  (char)int.Parse(str.Remove(0, 2),  System.Globalization.NumberStyles.HexNumber);  

@@ -53,14 +53,14 @@ namespace SerialPortTest
         {
             try
             {
-                com = new ComPortClass.ComPortClass(PortNameCmb.Text, int.Parse(PortNumTxt.Text),
+                com = new ComPortClass.ComPortClass(PortNameCmb.Text, int.Parse(BaudRateTxt.Text),
                     int.Parse(DataBitTxt.Text), int.Parse(StopBitTxt.Text), int.Parse(ParityBitTxt.Text));
                 ShowResult("串口已打开：" + PortNameCmb.Text);
             }
             catch (Exception ex)
             {
                 PubFunction.ShowMessageError("打开串口失败：" + ex.Message);
-                PubFunction.WirteLog(ex.ToString());
+                PubFunction.WriteLog(ex.ToString());
             }
         }
 
@@ -117,7 +117,7 @@ namespace SerialPortTest
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.ComboBox PortNameCmb;
         private System.Windows.Forms.Label label2;
-        private System.Windows.Forms.TextBox PortNumTxt;
+        private System.Windows.Forms.TextBox BaudRateTxt;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.TextBox DataBitTxt;
         private System.Windows.Forms.Label label4;
@@ -153,7 +153,7 @@ namespace SerialPortTest
             this.label1 = new System.Windows.Forms.Label();
             this.PortNameCmb = new System.Windows.Forms.ComboBox();
             this.label2 = new System.Windows.Forms.Label();
-            this.PortNumTxt = new System.Windows.Forms.TextBox();
+            this.BaudRateTxt = new System.Windows.Forms.TextBox();
             this.label3 = new System.Windows.Forms.Label();
             this.DataBitTxt = new System.Windows.Forms.TextBox();
             this.label4 = new System.Windows.Forms.Label();
@@ -205,13 +205,13 @@ namespace SerialPortTest
             this.label2.TabIndex = 2;
             this.label2.Text = "波特率:";
             // 
-            // PortNumTxt
+            // BaudRateTxt
             // 
-            this.PortNumTxt.Location = new System.Drawing.Point(242, 15);
-            this.PortNumTxt.Name = "PortNumTxt";
-            this.PortNumTxt.Size = new System.Drawing.Size(60, 21);
-            this.PortNumTxt.TabIndex = 3;
-            this.PortNumTxt.Text = "9600";
+            this.BaudRateTxt.Location = new System.Drawing.Point(242, 15);
+            this.BaudRateTxt.Name = "BaudRateTxt";
+            this.BaudRateTxt.Size = new System.Drawing.Size(60, 21);
+            this.BaudRateTxt.TabIndex = 3;
+            this.BaudRateTxt.Text = "9600";
             // 
             // label3
             // 
@@ -453,7 +453,7 @@ namespace SerialPortTest
             this.Controls.Add(this.label4);
             this.Controls.Add(this.DataBitTxt);
             this.Controls.Add(this.label3);
-            this.Controls.Add(this.PortNumTxt);
+            this.Controls.Add(this.BaudRateTxt);
             this.Controls.Add(this.label2);
             this.Controls.Add(this.PortNameCmb);
             this.Controls.Add(this.label1);

@@ -32,14 +32,14 @@ namespace SerialPortTest.PubLibrary
             // The caption is fixed here, unlike ShowMessageInfo, which uses the product name.
             MessageBox.Show(strMessageInfo, "Sct", MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
-        public static bool getDBConnection(string ServericesName, string UserName, string Password)
+        public static bool getDBConnection(string ServicesName, string UserName, string Password)
         {
             bool flag = false;
             try
             {
                 // Only builds the string; no connection is opened, so the catch is reached only if
                 // the concatenation itself fails.
-                SqlConnectString = "User Id=" + UserName + ";Password=" + Password + ";Data Source=" + ServericesName + ";Max Pool Size=200;Min Pool Size=20";
+                SqlConnectString = "User Id=" + UserName + ";Password=" + Password + ";Data Source=" + ServicesName + ";Max Pool Size=200;Min Pool Size=20";
                 flag = true;
             }
             catch (Exception ex)
@@ -114,7 +114,7 @@ namespace SerialPortTest.PubLibrary
 		/// <summary>
 		/// The log file is named by the date as yyyy-MM-dd, which holds no path separator.
 		/// </summary>
-		public static void WirteLog(string logMsg)
+		public static void WriteLog(string logMsg)
 		{
 			StreamWriter sw = null;
 			 string path= Application.StartupPath + "\\Log\\" + System.DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
