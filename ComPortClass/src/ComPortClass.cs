@@ -40,7 +40,6 @@ namespace ComPortClass
         /// <param name="CenterNum"></param>
         public string SetMsgCenter(string CenterNum)
         {
-            string ret;
             try
             {
                 //将英文字符串编码为字节序列
@@ -52,8 +51,7 @@ namespace ComPortClass
                 //读取返回信息
                 Byte[] ReceivedData = new Byte[sp.BytesToRead];
                 sp.Read(ReceivedData, 0, ReceivedData.Length);
-                ret = Encoding.ASCII.GetString(ReceivedData);
-                return ret;
+                return Encoding.ASCII.GetString(ReceivedData);
             }
             catch
             {
@@ -77,9 +75,7 @@ namespace ComPortClass
                 System.Threading.Thread.Sleep(1000);
                 Byte[] ReceivedData = new Byte[sp.BytesToRead];
                 sp.Read(ReceivedData, 0, ReceivedData.Length);
-                string result;
-                result = Encoding.ASCII.GetString(ReceivedData);
-                return result;
+                return Encoding.ASCII.GetString(ReceivedData);
             }
             catch
             {
@@ -178,7 +174,6 @@ namespace ComPortClass
             try
             {
                 string sendcms;
-                string ret;
                 // Substring throws for commands shorter than two characters; the catch turns that
                 // into the failure text.
                 if (ATCmd.Substring(0, 2).ToLower() != "at")
@@ -192,8 +187,7 @@ namespace ComPortClass
                 //读取返回信息
                 Byte[] ReceivedData = new Byte[sp.BytesToRead];
                 sp.Read(ReceivedData, 0, ReceivedData.Length);
-                ret = Encoding.ASCII.GetString(ReceivedData);
-                return ret;
+                return Encoding.ASCII.GetString(ReceivedData);
             }
             catch
             {
@@ -301,12 +295,12 @@ namespace ComPortClass
                         string[] tmpArr = showRev.Split(new char[] { '+' });
                         for (int i = 0; i < tmpArr.Length; i++)
                         {
-                            if (tmpArr[i].ToString().Length > 5)
+                            if (tmpArr[i].Length > 5)
                             {
-                                if (tmpArr[i].ToString().Substring(0, 4) == "CMTI")
+                                if (tmpArr[i].Substring(0, 4) == "CMTI")
                                 {
-                                    int k = tmpArr[i].ToString().IndexOf(",");
-                                    string msgIdx = tmpArr[i].ToString().Substring(k + 1).Split(new char[] { '\r', '\n' })[0];
+                                    int k = tmpArr[i].IndexOf(",");
+                                    string msgIdx = tmpArr[i].Substring(k + 1).Split(new char[] { '\r', '\n' })[0];
                                     retstr += ReadMsg2(msgIdx);
                                     ATCommand("AT+CMGD=" + msgIdx);
                                     Thread.Sleep(200);
@@ -431,8 +425,7 @@ namespace ComPortClass
             {
                 Byte[] ReceivedData = new Byte[sp.BytesToRead];
                 sp.Read(ReceivedData, 0, ReceivedData.Length);
-                string showRev = Encoding.ASCII.GetString(ReceivedData);
-                return showRev;
+                return Encoding.ASCII.GetString(ReceivedData);
             }
             catch
             {
@@ -787,11 +780,8 @@ namespace ComPortClass
         }
 
         //统一编码成英语
-        public static string UnicodeToAscii(string strAscii)
+        public static string UnicodeToAscii(string unicodeString)
         {
-            //Our string with unicode char              
-            string unicodeString = strAscii;
-
             Encoding ascii = Encoding.ASCII;
             Encoding unicode = Encoding.Unicode;
 
@@ -806,9 +796,7 @@ namespace ComPortClass
             char[] asciiChars = new char[ascii.GetCharCount(asciiBytes, 0,
                                 asciiBytes.Length)];
             ascii.GetChars(asciiBytes, 0, asciiBytes.Length, asciiChars, 0);
-            string asciiString = new string(asciiChars);
-
-            return asciiString;
+            return new string(asciiChars);
         }
 
         //把UNICODE码前面的\u去掉然后把得到的4位十六进制数转换为对应的字符。
@@ -835,9 +823,7 @@ public static string ConvertUnicodeStringToChinese (string unicodeString)
 
 private static char ConvertUnicodeStringToChar (string str)   
         {
-    char  result = '\0';  
-        result =  (char)int.Parse(str.Remove(0, 2),  System.Globalization.NumberStyles.HexNumber);  
-    return  result;  
+    return  (char)int.Parse(str.Remove(0, 2),  System.Globalization.NumberStyles.HexNumber);  
         }
 
 //汉字用ucs2编码，转义为为汉字显示
